@@ -1,0 +1,17 @@
+// Stand-in for the interop type of the Midas data-access middleware, which no registry serves.
+// It holds only the seven AS_ members that KGnCcost implements and COM data clients call.
+using System;
+
+namespace Midas
+{
+    public interface IAppServer
+    {
+        object AS_ApplyUpdates(String ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData);
+        object AS_GetRecords(String ProviderName, int Count, out int RecsOut, int Options, String CommandText, ref object Params, ref object OwnerData);
+        object AS_DataRequest(String ProviderName, object Data);
+        object AS_GetProviderNames();
+        object AS_GetParams(String ProviderName, ref object OwnerData);
+        object AS_RowRequest(String ProviderName, object Row, int RequestType, ref object OwnerData);
+        void AS_Execute(String ProviderName, String CommandText, ref object Params, ref object OwnerData);
+    }
+}
