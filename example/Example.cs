@@ -27,7 +27,7 @@ class Example
             Console.WriteLine("BuscarFechaServidor: " + server.BuscarFechaServidor());
             int count;
             object answer = server.AS_ApplyUpdates("CLIENTES", new object[] { new object[] { 1, "Ana" }, new object[] { 2, "Luis" } }, 0, out count, ref ownerData);
-            Console.WriteLine("AS_ApplyUpdates: " + Show(answer) + ", errores " + count);
+            Console.WriteLine("AS_ApplyUpdates: " + (answer is DBNull ? "DBNull" : Show(answer)) + ", errores " + count);
             answer = server.AS_GetRecords("CLIENTES", -1, out count, 0, null, ref parameters, ref ownerData);
             Console.WriteLine("AS_GetRecords: " + count + " " + Show(answer));
             Console.WriteLine("AS_GetProviderNames: " + Show(server.AS_GetProviderNames()));
