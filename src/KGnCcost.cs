@@ -35,13 +35,18 @@ namespace KGnCcostBD
         
         /// <summary>
         /// The values are kept so InicializaServer can build an equal channel after a failure. Each
-        /// call replaces the channel and does not close the previous one.
+        /// call replaces the channel and aborts the previous one.
         /// </summary>
         public void Set_Appserver(String valueA, String valueB) 
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            IClientChannel previous = (IClientChannel)com;
             com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKGnCcostWCF>(valueA, valueB).Channel;
+            if (previous != null)
+            {
+                previous.Abort();
+            }
         }
         
         private void OnChannelFaulted(object sender, EventArgs e)
@@ -89,17 +94,10 @@ namespace KGnCcostBD
                 }else{
                     return output;
                 }
-            }catch (TimeoutException)
+            }catch (TimeoutException ex)
             {
-                InicializaServer();
-                object output = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                
-                if (output == null)
-                {
-                    return DBNull.Value;
-                }else{
-                    return output;
-                }
+                // The service may already have applied the delta, so it is not sent again.
+                throw new COMException(ex.GetType().FullName + Message); 
             }catch (Exception ex)
             {
                 throw new COMException(ex.GetType().FullName + ex.Message); 

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Runtime.Remoting;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
 using KGnCcostBD;
 using Xunit;
 
@@ -224,6 +225,28 @@ public class KGnCcostTests : IDisposable
         RestartServer();
         Assert.Equal(0, server.EjecutarSQL(new object[] { "SELECT 1" }, out data, out error));
         Assert.Equal(new object[] { "ana", null, "SELECT 1" }, data);
+    }
+
+    [Fact]
+    public void ApplyUpdates_that_times_out_is_not_sent_again()
+    {
+        Login();
+        // The stand-in waits on its rows past the client's timeout, then applies the delta.
+        object rows = typeof(AppServer.Server).GetField("Rows", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        ManualResetEvent held = new ManualResetEvent(false);
+        Thread holder = new Thread(() => { lock (rows) { held.Set(); Thread.Sleep(1000); } });
+        holder.Start();
+        held.WaitOne();
+        ((IContextChannel)Channel()).OperationTimeout = TimeSpan.FromMilliseconds(300);
+        Assert.Throws<COMException>(() => server.AS_ApplyUpdates("JOB_TIMEOUT", new object[] { 1 }, 0, out count, ref ownerData));
+        holder.Join();
+        // Mono's host may take no new connection once a timed-out channel is dropped, so the rows
+        // are read through a fresh one.
+        RestartServer();
+        server.Set_Appserver("localhost", port);
+        Login();
+        object parameters = "";
+        Assert.Equal(new object[] { 1 }, server.AS_GetRecords("JOB_TIMEOUT", -1, out count, 0, "", ref parameters, ref ownerData));
     }
 
     [Fact]
