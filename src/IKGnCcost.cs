@@ -17,7 +17,7 @@ namespace KGnCcostBD
 		/// <summary>
 		/// Must be called before any other member, because it creates the channel.
 		/// </summary>
-		void Set_Appserver(String valueA, String valueB);
+		void Set_Appserver(String host, String port);
 		
 		int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 		int Generic( object pDataIN, out object pDataOUT);

@@ -26,7 +26,7 @@ namespace KGnCcostBD
         /// </summary>
         private void InicializaServer()
         {
-            this.Set_Appserver(g_valueA, g_valueB);
+            this.Set_Appserver(g_host, g_port);
             // ProgramLogin reports communication and timeout failures as 0, so only a result of 1
             // from the service stops the retry here.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -37,12 +37,12 @@ namespace KGnCcostBD
         /// The values are kept so InicializaServer can build an equal channel after a failure. Each
         /// call replaces the channel and aborts the previous one.
         /// </summary>
-        public void Set_Appserver(String valueA, String valueB) 
+        public void Set_Appserver(String host, String port) 
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             IClientChannel previous = (IClientChannel)com;
-            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKGnCcostWCF>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKGnCcostWCF>(host, port).Channel;
             if (previous != null)
             {
                 previous.Abort();
@@ -279,7 +279,7 @@ namespace KGnCcostBD
         object g_data_out;
         String g_Txterror;
         
-        String g_valueA,g_valueB;
+        String g_host,g_port;
         
         /// <summary>
         /// This is the only place g_data_in is set, so the most recent input is the one

@@ -8,18 +8,18 @@ using System.ServiceModel.Description;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Opens a channel to the application server: valueA is its host and valueB its port, and the
-    /// address ends in the contract's name, e.g. net.tcp://localhost:8731/IKGnCcostWCF.
+    /// Opens a channel to the application server at host and port. The address ends in the
+    /// contract's name, e.g. net.tcp://localhost:8731/IKGnCcostWCF.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(String valueA, String valueB)
+        public ServiceWrapper(String host, String port)
         {
             // SecurityMode.None still gives the transport session that SessionMode.Required needs.
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
+                new EndpointAddress("net.tcp://" + host + ":" + port + "/" + typeof(T).Name));
             KnownTypesBehavior.Apply(factory.Endpoint.Contract);
             Channel = factory.CreateChannel();
         }
