@@ -15,7 +15,7 @@ namespace KGnCcostBD
         /// Text shown to the COM caller when a call fails on timeout or communication loss and is
         /// not retried. It is appended right after the exception type name.
         /// </summary>
-        String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        String IdleTimeoutMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         
         public KGnCcost() { }
 
@@ -97,7 +97,7 @@ namespace KGnCcostBD
             }catch (TimeoutException ex)
             {
                 // The service may already have applied the delta, so it is not sent again.
-                throw new COMException(ex.GetType().FullName + Message); 
+                throw new COMException(ex.GetType().FullName + IdleTimeoutMessage); 
             }catch (Exception ex)
             {
                 throw new COMException(ex.GetType().FullName + ex.Message); 
@@ -181,7 +181,7 @@ namespace KGnCcostBD
                 return com.AS_DataRequest(ProviderName, t_params);
             }catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message); 
+                throw new COMException(ex.GetType().FullName + IdleTimeoutMessage); 
             }catch (Exception ex)
             {
                 throw new COMException(ex.GetType().FullName + ex.Message); 
@@ -203,7 +203,7 @@ namespace KGnCcostBD
                 return com.AS_GetProviderNames();
             }catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message); 
+                throw new COMException(ex.GetType().FullName + IdleTimeoutMessage); 
             }catch (Exception ex)
             {
                 throw new COMException(ex.GetType().FullName + ex.Message); 
@@ -224,7 +224,7 @@ namespace KGnCcostBD
                 return com.AS_GetParams(ProviderName, ref OwnerData);
             }catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message); 
+                throw new COMException(ex.GetType().FullName + IdleTimeoutMessage); 
             }catch (Exception ex)
             {
                 throw new COMException(ex.GetType().FullName + ex.Message); 
@@ -245,7 +245,7 @@ namespace KGnCcostBD
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message); 
+                throw new COMException(ex.GetType().FullName + IdleTimeoutMessage); 
             }catch (Exception ex)
             {
                 throw new COMException(ex.GetType().FullName + ex.Message); 
@@ -265,7 +265,7 @@ namespace KGnCcostBD
                 throw new COMException(ex.Message); 
             }catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message); 
+                throw new COMException(ex.GetType().FullName + IdleTimeoutMessage); 
             }catch (Exception ex)
             {
                 throw new COMException(ex.GetType().FullName + ex.Message); 
@@ -345,10 +345,10 @@ namespace KGnCcostBD
                 throw new COMException(ex.Message); 
             }catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message); 
+                throw new COMException(ex.GetType().FullName + IdleTimeoutMessage); 
             }catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message); 
+                throw new COMException(ex.GetType().FullName + IdleTimeoutMessage); 
             }catch (Exception ex)
             {
                 throw new COMException(ex.GetType().FullName + ex.Message); 
@@ -367,10 +367,10 @@ namespace KGnCcostBD
                 throw new COMException(ex.Message); 
             }catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message); 
+                throw new COMException(ex.GetType().FullName + "  " + IdleTimeoutMessage); 
             }catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message); 
+                throw new COMException(ex.GetType().FullName + "  " + IdleTimeoutMessage); 
             }catch (Exception ex)
             {
                 throw new COMException(ex.GetType().FullName + "  " + ex.Message); 
@@ -387,10 +387,10 @@ namespace KGnCcostBD
                 throw new COMException(ex.Message); 
             }catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message); 
+                throw new COMException(ex.GetType().FullName + "  " + IdleTimeoutMessage); 
             }catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message); 
+                throw new COMException(ex.GetType().FullName + "  " + IdleTimeoutMessage); 
             }catch (Exception ex)
             {
                 throw new COMException(ex.GetType().FullName + "  " + ex.Message); 
@@ -412,10 +412,10 @@ namespace KGnCcostBD
                 throw new COMException(ex.Message); 
             }catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message); 
+                throw new COMException(ex.GetType().FullName + "  " + IdleTimeoutMessage); 
             }catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message); 
+                throw new COMException(ex.GetType().FullName + "  " + IdleTimeoutMessage); 
             }catch (Exception ex)
             {
                 throw new COMException(ex.GetType().FullName + "  " + ex.Message); 
@@ -433,10 +433,10 @@ namespace KGnCcostBD
                 throw new COMException(ex.Message); 
             }catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message); 
+                throw new COMException(ex.GetType().FullName + "  " + IdleTimeoutMessage); 
             }catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message); 
+                throw new COMException(ex.GetType().FullName + "  " + IdleTimeoutMessage); 
             }catch (Exception ex)
             {
                 throw new COMException(ex.GetType().FullName + "  " + ex.Message); 
@@ -457,10 +457,10 @@ namespace KGnCcostBD
                 throw new COMException(ex.Message); 
             }catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message); 
+                throw new COMException(ex.GetType().FullName + "  " + IdleTimeoutMessage); 
             }catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message); 
+                throw new COMException(ex.GetType().FullName + "  " + IdleTimeoutMessage); 
             }catch (Exception ex)
             {
                 throw new COMException(ex.GetType().FullName + "  " + ex.Message); 
