@@ -426,8 +426,7 @@ namespace KGnCcostBD
             try
             {
 			  object[] t_data_in = (object[])pDataIN;
-              int retorno = com.GenerarRMT(t_data_in);
-			  return retorno;
+              return com.GenerarRMT(t_data_in);
             }catch (FaultException ex)
             {
                 throw new COMException(ex.Message); 
