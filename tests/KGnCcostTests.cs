@@ -55,7 +55,7 @@ public class KGnCcostTests : IDisposable
         return (ICommunicationObject)typeof(KGnCcost).GetField("com", Hidden).GetValue(server);
     }
 
-    // One test a job.
+    // What the library offers.
 
     [Fact]
     public void Connect_opens_a_channel_that_Dispose_closes()
@@ -79,10 +79,10 @@ public class KGnCcostTests : IDisposable
     {
         Login();
         object rows = new object[] { new object[] { 1, "Ana" }, new object[] { 2, "Luis" }, new object[] { 3, "Eva" } };
-        Assert.Equal(DBNull.Value, server.AS_ApplyUpdates("JOB_ROWS", rows, 0, out count, ref ownerData));
+        Assert.Equal(DBNull.Value, server.AS_ApplyUpdates("CLIENTES", rows, 0, out count, ref ownerData));
         Assert.Equal(0, count);
         object parameters = 5;
-        object records = server.AS_GetRecords("JOB_ROWS", 2, out count, 0, "SELECT", ref parameters, ref ownerData);
+        object records = server.AS_GetRecords("CLIENTES", 2, out count, 0, "SELECT", ref parameters, ref ownerData);
         Assert.Equal(2, count);
         Assert.Equal(new object[] { new object[] { 1, "Ana" }, new object[] { 2, "Luis" } }, records);
         Assert.Equal("", parameters);
@@ -102,8 +102,8 @@ public class KGnCcostTests : IDisposable
     public void Provider_metadata_and_requests_reach_the_server()
     {
         Login();
-        server.AS_ApplyUpdates("JOB_NAMES", new object[] { 1 }, 0, out count, ref ownerData);
-        Assert.Contains("JOB_NAMES", ((string)server.AS_GetProviderNames()).Split(','));
+        server.AS_ApplyUpdates("PROVEEDORES", new object[] { 1 }, 0, out count, ref ownerData);
+        Assert.Contains("PROVEEDORES", ((string)server.AS_GetProviderNames()).Split(','));
         ownerData = "dueño";
         Assert.Equal(new object[] { "ana", null, "P", "dueño" }, server.AS_GetParams("P", ref ownerData));
         Assert.Equal(new object[] { "ana", null, "P", 4, 2, "dueño" }, server.AS_RowRequest("P", 4, 2, ref ownerData));
@@ -184,7 +184,7 @@ public class KGnCcostTests : IDisposable
     {
         Login();
         object parameters = DBNull.Value;
-        server.AS_GetRecords("JOB_NONE", -1, out count, 0, null, ref parameters, ref ownerData);
+        server.AS_GetRecords("VACIO", -1, out count, 0, null, ref parameters, ref ownerData);
         Assert.Equal(new object[] { "ana", null, "", new object[] { "" } }, ownerData);
         Assert.Equal("", parameters);
     }
@@ -218,10 +218,10 @@ public class KGnCcostTests : IDisposable
     public void Retrying_calls_log_in_again_after_the_server_restarts()
     {
         Login();
-        server.AS_ApplyUpdates("JOB_RECONNECT", new object[] { 1 }, 0, out count, ref ownerData);
+        server.AS_ApplyUpdates("RECONEXION", new object[] { 1 }, 0, out count, ref ownerData);
         RestartServer();
         object parameters = "";
-        Assert.Equal(new object[] { 1 }, server.AS_GetRecords("JOB_RECONNECT", -1, out count, 0, "", ref parameters, ref ownerData));
+        Assert.Equal(new object[] { 1 }, server.AS_GetRecords("RECONEXION", -1, out count, 0, "", ref parameters, ref ownerData));
         RestartServer();
         Assert.Equal(0, server.EjecutarSQL(new object[] { "SELECT 1" }, out data, out error));
         Assert.Equal(new object[] { "ana", null, "SELECT 1" }, data);
@@ -238,7 +238,7 @@ public class KGnCcostTests : IDisposable
         holder.Start();
         held.WaitOne();
         ((IContextChannel)Channel()).OperationTimeout = TimeSpan.FromMilliseconds(300);
-        Assert.Throws<COMException>(() => server.AS_ApplyUpdates("JOB_TIMEOUT", new object[] { 1 }, 0, out count, ref ownerData));
+        Assert.Throws<COMException>(() => server.AS_ApplyUpdates("DEMORA", new object[] { 1 }, 0, out count, ref ownerData));
         holder.Join();
         // Mono's host may take no new connection once a timed-out channel is dropped, so the rows
         // are read through a fresh one.
@@ -246,7 +246,7 @@ public class KGnCcostTests : IDisposable
         server.Set_Appserver("localhost", port);
         Login();
         object parameters = "";
-        Assert.Equal(new object[] { 1 }, server.AS_GetRecords("JOB_TIMEOUT", -1, out count, 0, "", ref parameters, ref ownerData));
+        Assert.Equal(new object[] { 1 }, server.AS_GetRecords("DEMORA", -1, out count, 0, "", ref parameters, ref ownerData));
     }
 
     [Fact]
